@@ -27,8 +27,8 @@ internal sealed class DiscCheck {
         int count = 0;
         foreach (string line in File.ReadAllLines(manifest)) {
             if (line.Length == 0) continue;
-            // The manifest may come from Windows, so either separator stands for this system's.
-            string name = line.Substring(42).Replace('\\', '/').Replace('/', Path.DirectorySeparatorChar);
+            // The manifest may come from Windows; "/" separates on either system.
+            string name = line.Substring(42).Replace('\\', '/');
             string file = Path.Combine(disc, name);
             if (!File.Exists(file)) return new DiscCheck(false, "missing from the disc: " + name);
             if (!string.Equals(Hash(file), line.Substring(0, 40), StringComparison.OrdinalIgnoreCase))
