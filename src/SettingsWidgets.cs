@@ -130,9 +130,9 @@ namespace GoW2Launcher
             Ui.Fill(g, Color.FromArgb(hot ? 30 : 16, 255, 255, 255), area);
             Ui.Frame(g, Color.FromArgb(Focused ? 140 : (hot ? 80 : 44), 255, 255, 255), area);
 
-            float chev = 4 * Ui.Scale, outSet = 14 * Ui.Scale;
-            Ui.Chevron(g, (hot && hotSide < 0) ? Ui.Gold : Ui.Faint, outSet, Height / 2f, chev, false);
-            Ui.Chevron(g, (hot && hotSide > 0) ? Ui.Gold : Ui.Faint, Width - outSet, Height / 2f, chev, true);
+            float chev = 4 * Ui.Scale, inset = 14 * Ui.Scale;
+            Ui.Chevron(g, (hot && hotSide < 0) ? Ui.Gold : Ui.Faint, inset, Height / 2f, chev, false);
+            Ui.Chevron(g, (hot && hotSide > 0) ? Ui.Gold : Ui.Faint, Width - inset, Height / 2f, chev, true);
 
             // Keeps the label clear of the chevrons drawn 14 units in from each edge.
             var inner = Rectangle.Inflate(area, -Ui.S(26), 0);
@@ -304,12 +304,12 @@ namespace GoW2Launcher
             using (var fill = new SolidBrush(hot || dragging ? Ui.RedHot : Ui.Red))
                 g.FillRectangle(fill, a, mid - thick / 2, kx - a, thick);
 
-            float kr = 13 * Ui.Scale;
+            float kd = 13 * Ui.Scale;
             using (var knob = new SolidBrush(Color.White))
-                g.FillEllipse(knob, kx - kr / 2, mid - kr / 2, kr, kr);
+                g.FillEllipse(knob, kx - kd / 2, mid - kd / 2, kd, kd);
             using (var ring = new Pen(Focused || dragging ? Ui.Gold : Ui.Alpha(160, Ui.Red),
                 Math.Max(1f, 1.5f * Ui.Scale)))
-                g.DrawEllipse(ring, kx - kr / 2, mid - kr / 2, kr, kr);
+                g.DrawEllipse(ring, kx - kd / 2, mid - kd / 2, kd, kd);
 
             if (Label != null)
                 Ui.Write(g, Label(value), Ui.Body, Ui.Text,
